@@ -13,40 +13,29 @@ namespace UnityEngine
         private readonly int _instanceId = ++_lastInstanceId;
 
         public int GetInstanceID() => _instanceId;
-
-        // Calls a method by name, public or not, as Unity does for Awake, Update and SendMessage.
-        internal static void Call(object target, string methodName, object[] parameters)
-        {
-            target.GetType()
-                .GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                ?.Invoke(target, BindingFlags.DoNotWrapExceptions, null, parameters, null);
-        }
     }
 
     public sealed class GameObject : Object
     {
         private readonly List<Component> _components = new();
         private readonly List<GameObject> _children = new();
-        private readonly GameObject _parent;
-        private readonly Scene _scene;
 
-        // A root object of the scene, or a child of the parent.
+        // A root object of the scene, or a child of the parent, in the parent's scene.
         public GameObject(Scene scene = null, GameObject parent = null)
         {
-            _scene = scene;
-            _parent = parent;
-
             if (parent != null)
             {
+                this.scene = parent.scene;
                 parent._children.Add(this);
             }
             else
             {
+                this.scene = scene;
                 scene?.Add(this);
             }
         }
 
-        public Scene scene => _parent != null ? _parent.scene : _scene;
+        public Scene scene { get; }
         public Transform transform { get; } = new();
 
         public T AddComponent<T>() where T : Component, new()
@@ -77,6 +66,14 @@ namespace UnityEngine
             {
                 Call(component, methodName, parameters);
             }
+        }
+
+        // Calls a method by name, public or not, as Unity does for Awake, Update and SendMessage.
+        private static void Call(object target, string methodName, object[] parameters)
+        {
+            target.GetType()
+                .GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                ?.Invoke(target, BindingFlags.DoNotWrapExceptions, null, parameters, null);
         }
     }
 
