@@ -35,9 +35,9 @@ namespace AdultSupervision
                 return true;
             }
 
-            // A clear request (-1) is dropped while a forced target is still active, so the chase
-            // lasts its full time.
-            if (__0 == -1 && ScoutmasterAggression.IsActive(__instance))
+            // Any other request, a clear (-1) or an unforced target, is dropped while a forced target
+            // is still active, so the chase lasts its full time.
+            if (ScoutmasterAggression.IsActive(__instance))
             {
                 return false;
             }

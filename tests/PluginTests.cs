@@ -47,6 +47,7 @@ public class PluginTests
 
         room.SetCurrentTarget(_player, 30f);
         room.SetCurrentTarget(null);
+        room.SetCurrentTarget(_player, 0f);
         room.HoldPlayer();
         Assert.Same(_player, room.currentTarget);
         Assert.Same(_player, room.heldPlayer);
