@@ -2,7 +2,6 @@ using BepInEx.Logging;
 using HarmonyLib;
 using Photon.Pun;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace AdultSupervision
 {
